@@ -1,0 +1,17 @@
+using System.Windows.Forms;
+
+namespace IxbeLio
+{
+	[System.ComponentModel.DesignerCategory("")]
+	public class MFButton : Button
+	{
+		public MFExtention mf;
+		/// <summary>
+		/// mf is created in the constructor so layout calls can be made right after new.
+		/// </summary>
+		public MFButton()
+		{
+			mf = new MFExtention(this);
+		}
+	}
+}
