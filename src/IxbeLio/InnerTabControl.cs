@@ -12,6 +12,13 @@ namespace IxbeLio{
         }
     }
     [DesignerCategory("")]
+    public class MFTabPage : TabPage{
+        public MFExtention mf;
+        public MFTabPage(){
+            mf = new MFExtention(this);
+        }
+    }
+    [DesignerCategory("")]
     public class MFFlowLayoutPanel : FlowLayoutPanel{
         public MFExtention mf;
         public MFFlowLayoutPanel(){

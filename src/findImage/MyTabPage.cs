@@ -467,7 +467,7 @@ namespace findImage
 						mainWindow.DrawMessage("\"" + fname + "\"が存在しません。" + "\n");
 						return;
 					}
-					if (mainWindow.susiePath != null)
+					if (mainWindow.susiePath != "")
 					{
 						if (!File.Exists(mainWindow.susiePath))
 						{
