@@ -139,13 +139,17 @@ namespace findImage
 			return tabPage;
 		}
 		/// <summary>
-		/// 検索タブを閉じる。検索タブが無くなったら空のタブを一つ作る。
+		/// 検索タブを閉じる。検索タブが無くなるときは空のタブを一つ作る。
+		/// 表示中のタブを消すと何も表示されなくなるので、先に前（無ければ後）のタブを選択してから消す。
 		/// </summary>
 		public void DeleteTab(MyTabPage tabPage)
 		{
-			tabControl.TabPages.Remove(tabPage);
-			if (tabControl.TabPages.Count == 1)
+			int index = tabControl.TabPages.IndexOf(tabPage);
+			if (tabControl.TabPages.Count == 2)
 				AddNewTab();
+			else
+				tabControl.SelectedIndex = index > 0 ? index - 1 : index + 1;
+			tabControl.TabPages.Remove(tabPage);
 		}
 		public bool IsBusy()
 		{

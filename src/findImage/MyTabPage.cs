@@ -526,10 +526,10 @@ namespace findImage
 						if (Path.GetExtension(attempt).ToLower() == ".sue")
 							continue;
 
-						// Each candidate becomes the archive path plus "\" plus the name inside
+						// Each candidate becomes the archive path, a separator and the name inside
 						// it, and a launch is tried for each one. Several can start if several
 						// files match.
-						string fnameCan = attempt + "\\" + corrData.thumbFname;
+						string fnameCan = attempt + Path.DirectorySeparatorChar + corrData.thumbFname;
 						try
 						{
 							System.Diagnostics.Process.Start(pgname, string.Format(pgarg, fnameCan));

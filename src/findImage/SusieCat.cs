@@ -189,13 +189,13 @@ namespace findImage
             if (isArchives(sueFname))
             {
                 fullFname = Path.GetDirectoryName(sueFname)
-                    + "\\" + Path.GetFileNameWithoutExtension(sueFname)
-                    + "\\" + thumbFname;
+                    + Path.DirectorySeparatorChar + Path.GetFileNameWithoutExtension(sueFname)
+                    + Path.DirectorySeparatorChar + thumbFname;
             }
             else
             {
                 fullFname = Path.GetDirectoryName(sueFname)
-                    + "\\" + thumbFname;
+                    + Path.DirectorySeparatorChar + thumbFname;
             }
             return fullFname;
         }

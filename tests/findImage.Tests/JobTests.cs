@@ -107,7 +107,7 @@ namespace findImage.Tests
 
 				Assert.Equal(new[] { "b.jpg", "d.jpg", "a.jpg", "e.jpg", "c.jpg" }, listed);
 				Assert.Equal(new[] { "e.jpg", "d.jpg", "c.jpg", "b.jpg", "a.jpg" }, sorted);
-				Assert.Equal(new[] { "e.jpg", "c.jpg", "b.jpg", "a.jpg" }.Select(n => dir + "\\" + n),
+				Assert.Equal(new[] { "e.jpg", "c.jpg", "b.jpg", "a.jpg" }.Select(n => Path.Combine(dir, n)),
 					Tabs(window).Select(t => Find<MyTextBox>(t).Text));
 
 				onDialog = dlg => Click(Find<Button>(dlg, "Cancel"));
@@ -141,8 +141,8 @@ namespace findImage.Tests
 				Search(window, root);
 
 				List<MyTabPage> tabs = Tabs(window);
-				Assert.Equal(new[] { sub + "\\same.jpg", sub + "\\small.jpg" }, Paths(tabs[0]));
-				Assert.Equal(new[] { sub + "\\square.jpg", sub + "\\set\\inset.jpg" }, Paths(tabs[1]));
+				Assert.Equal(new[] { Path.Combine(sub, "same.jpg"), Path.Combine(sub, "small.jpg") }, Paths(tabs[0]));
+				Assert.Equal(new[] { Path.Combine(sub, "square.jpg"), Path.Combine(sub, "set", "inset.jpg") }, Paths(tabs[1]));
 				DataGridView grid = Find<MyDataGridView>(tabs[0]);
 				Assert.Equal("100%", grid[1, 0].Value);
 				int second = int.Parse(((string)grid[1, 1].Value).TrimEnd('%'));
@@ -174,7 +174,7 @@ namespace findImage.Tests
 				Assert.Contains("検索を中止しました", Message(window));
 
 				Search(window, root, "続きを検索");
-				Assert.Equal(new[] { b + "\\b1.jpg", a + "\\a1.jpg", b + "\\b2.jpg" }, Paths(tab));
+				Assert.Equal(new[] { Path.Combine(b, "b1.jpg"), Path.Combine(a, "a1.jpg"), Path.Combine(b, "b2.jpg") }, Paths(tab));
 				Assert.Contains("検索が終了しました", Message(window));
 			}
 		}
@@ -184,9 +184,10 @@ namespace findImage.Tests
 		{
 			string root = NewDir();
 			Catalog(Path.Combine(root, "_THUMBNL.SUE"), Record("pic.bmp", Picture(48, 48)));
+			Catalog(Path.Combine(root, "deep", "set.sue"), Record("a2.bmp", Picture(48, 48, true)));
 			string result = Save(Picture(48, 48), Path.Combine(root, "pic.bmp"));
 			string viewer = Path.Combine(root, "viewer.sh"), output = Path.Combine(root, "opened.txt");
-			File.WriteAllText(viewer, "#!/bin/sh\necho \"$@\" > " + output + "\n");
+			File.WriteAllText(viewer, "#!/bin/sh\necho \"$@\" > " + output + ".tmp\nmv " + output + ".tmp " + output + "\n");
 			System.Diagnostics.Process.Start("chmod", "+x " + viewer).WaitForExit();
 			using (MainWindow window = Open())
 			{
@@ -194,12 +195,19 @@ namespace findImage.Tests
 				Enter(tab, result);
 				Search(window, root);
 				DataGridView grid = Find<MyDataGridView>(tab);
-				grid.CurrentCell = grid[2, 0];
 				TextBox viewerPath = Find<TextBox>(Find<TabControl>(window).TabPages[1]);
 
+				// The viewer gets the real path of the result, inside an archive's folder for an archive catalog.
 				viewerPath.Text = viewer;
-				Click(Find<MyButton>(tab, "開く"));
-				Pump(() => File.Exists(output) && File.ReadAllText(output).Contains("pic.bmp"));
+				string[] received = { result, Path.Combine(root, "deep", "set", "a2.bmp") };
+				for (int row = 1; row >= 0; row--)
+				{
+					grid.CurrentCell = grid[2, row];
+					Click(Find<MyButton>(tab, "開く"));
+					Pump(() => File.Exists(output));
+					Assert.Equal(received[row] + "\n", File.ReadAllText(output));
+					File.Delete(output);
+				}
 
 				viewerPath.Text = Path.Combine(root, "noviewer");
 				Click(Find<MyButton>(tab, "開く"));
@@ -211,7 +219,7 @@ namespace findImage.Tests
 
 				File.Delete(result);
 				Click(Find<MyButton>(tab, "開く"));
-				Assert.Contains("\"" + root + "\\pic.bmp\"が存在しません。", Message(window));
+				Assert.Contains("\"" + result + "\"が存在しません。", Message(window));
 			}
 		}
 
@@ -227,12 +235,14 @@ namespace findImage.Tests
 				MyTabPage kept = Tabs(window)[0];
 				Click(Find<MyButton>(Tabs(window)[1], "x"));
 				Assert.Equal(new[] { kept }, Tabs(window));
+				Assert.True(kept.Visible);
 
 				Click(Find<MyButton>(kept, "x"));
 				List<MyTabPage> tabs = Tabs(window);
 				Assert.Single(tabs);
 				Assert.NotSame(kept, tabs[0]);
 				Assert.False(tabs[0].searchData.available);
+				Assert.True(tabs[0].Visible);
 				Assert.Equal("設定", Find<TabControl>(window).TabPages[1].Text);
 			}
 		}

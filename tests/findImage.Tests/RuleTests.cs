@@ -142,8 +142,8 @@ namespace findImage.Tests
 				Assert.True(cat.isArchives());
 			}
 
-			Assert.Equal("/pics\\set\\a.jpg", SusieCat.GetThumbFullPathName("/pics/set.sue", "a.jpg"));
-			Assert.Equal("/pics\\a.jpg", SusieCat.GetThumbFullPathName("/pics/_thumbnl.sue", "a.jpg"));
+			Assert.Equal(Path.Combine("/pics", "set", "a.jpg"), SusieCat.GetThumbFullPathName("/pics/set.sue", "a.jpg"));
+			Assert.Equal(Path.Combine("/pics", "a.jpg"), SusieCat.GetThumbFullPathName("/pics/_thumbnl.sue", "a.jpg"));
 		}
 
 		[Fact]
@@ -166,12 +166,12 @@ namespace findImage.Tests
 				tab.CheckImage(0.5, thumbs[0], path);
 				tab.CheckImage(0.9, thumbs[1], path);
 				tab.CheckImage(0.7, thumbs[2], path);
-				Assert.Equal(new[] { "n1", "n2", "n0" }.Select(n => dir + "\\" + n), Paths(tab));
+				Assert.Equal(new[] { "n1", "n2", "n0" }.Select(n => Path.Combine(dir, n)), Paths(tab));
 
 				tab.CheckImage(0.7, thumbs[3], path);
 				tab.CheckImage(0.6, thumbs[4], path);
 				tab.CheckImage(0.95, thumbs[1], path);
-				Assert.Equal(new[] { "n1", "n3", "n2" }.Select(n => dir + "\\" + n), Paths(tab));
+				Assert.Equal(new[] { "n1", "n3", "n2" }.Select(n => Path.Combine(dir, n)), Paths(tab));
 				Assert.Equal(new[] { "73%", "35%", "35%" },
 					Find<MyDataGridView>(tab).Rows.Cast<DataGridViewRow>().Select(r => r.Cells[1].Value));
 			}
