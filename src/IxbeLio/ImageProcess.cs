@@ -108,8 +108,9 @@ namespace IxbeLio
                         {
                             // Growing: dy is how far the current source pixel still reaches, in
                             // output units of srcWidth. While a whole output pixel fits inside it,
-                            // the source value is copied.
-                            if (dy > srcWidth)
+                            // the source value is copied, so the last pixel of a row never blends
+                            // with the byte after the row.
+                            if (dy >= srcWidth)
                             {
                                 *tr = *pr;
                                 *tg = *pg;
@@ -204,8 +205,6 @@ namespace IxbeLio
                         int dy = dstHeight;
                         for (int row = 0; row < dstHeight; ++row)
                         {
-                            // This uses >= where the horizontal pass uses >, so an exact fit
-                            // copies here but blends there.
                             if (dy >= srcHeight)
                             {
                                 *tr = *pr;

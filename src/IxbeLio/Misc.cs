@@ -43,14 +43,18 @@ namespace IxbeLio
             }
 
             // コマンドと引数を、パスと引数に分割する
+            // パスが " で囲まれていなければ、最初の空白までをパスとして " で囲む
+            if (!com.StartsWith("\""))
+                com = "\"" + com.Insert(com.IndexOf(' ') < 0 ? com.Length : com.IndexOf(' '), "\"");
             string[] comSpl = com.Replace("%1", "{0}").Split('"');
             commandPath = comSpl[1];
 
+            // 引数は、パスの後ろをそのまま（"%1" の " も残して）つなぐ
             commandArg = "";
-            for (int i = 3; i < comSpl.Length; ++i)
+            for (int i = 2; i < comSpl.Length; ++i)
             {
-                if (i == 1) commandArg += comSpl[i];
-                else commandArg += " " + comSpl[i];
+                if (i == 2) commandArg += comSpl[i];
+                else commandArg += "\"" + comSpl[i];
             }
 
             return appName;

@@ -442,7 +442,8 @@ namespace findImage
 				// association.
 				if (mainWindow.susiePath != "")
 				{ // Susie の起動
-					System.Diagnostics.Process.Start(mainWindow.susiePath, fname);
+					// The path is quoted so that one with spaces reaches the viewer as one argument.
+					System.Diagnostics.Process.Start(mainWindow.susiePath, "\"" + fname + "\"");
 				}
 				else
 				{ // 関連付けられたプログラムでの起動
@@ -489,9 +490,9 @@ namespace findImage
 				if (mainWindow.susiePath != "")
 				{
 					pgname = mainWindow.susiePath;
-					// "{0}" is used with string.Format below, so the candidate path is passed as
-					// the only argument.
-					pgarg = "{0}";
+					// "\"{0}\"" is used with string.Format below, so the candidate path is passed as
+					// the only argument, spaces and all.
+					pgarg = "\"{0}\"";
 				}
 				// ファイルの関連付けから
 				else
@@ -563,7 +564,7 @@ namespace findImage
 		}
 		/// <summary>
 		/// Inserts a match into corrList and the grid, which are kept sorted by corr, highest
-		/// first, and capped at maxCandidate. The grid is changed through Invoke, so this can be
+		/// first, and capped at maxCandidate. Both are changed through Invoke, so this can be
 		/// called off the UI thread.
 		/// </summary>
 		public void CheckImage(double corr, SusieCat susieCat, string catalogFname)
@@ -581,8 +582,13 @@ namespace findImage
 				// corr replaces the last entry.
 				if (corr < minCorr)
 					return;
-				InvokeRemoveRow(gridView, corrList.Count - 1);
-				corrList.RemoveLast();
+				// corrList changes on the UI thread together with its row, because the UI thread walks
+				// it by row index (GetCurrentSelectedCorrData).
+				mainWindow.Invoke(new MethodInvoker(() =>
+				{
+					InvokeRemoveRow(gridView, corrList.Count - 1);
+					corrList.RemoveLast();
+				}));
 			}
 			int i = 0;
 			LinkedListNode<CorrData> t = corrList.First;
@@ -595,21 +601,24 @@ namespace findImage
 				t = t.Next;
 			}
 			string fname = SusieCat.GetThumbFullPathName(catalogFname, susieCat.fname);
-			InvokeInsertRow(gridView, i, susieCat.getBitmap(), Search.corr2string(corr), fname);
-			CorrData newData = new CorrData();
-			newData.corr = corr;
-			newData.fname = fname;
-			newData.catalogFname = catalogFname;
-			newData.thumbFname = susieCat.fname;
-			newData.isArchived = susieCat.isArchives();
-			// When i equals Count, t is null, and AddBefore would throw, so the end case is
-			// handled separately.
-			if (i == 0)
-				corrList.AddFirst(newData);
-			else if (i == corrList.Count)
-				corrList.AddLast(newData);
-			else
-				corrList.AddBefore(t, newData);
+			mainWindow.Invoke(new MethodInvoker(() =>
+			{
+				InvokeInsertRow(gridView, i, susieCat.getBitmap(), Search.corr2string(corr), fname);
+				CorrData newData = new CorrData();
+				newData.corr = corr;
+				newData.fname = fname;
+				newData.catalogFname = catalogFname;
+				newData.thumbFname = susieCat.fname;
+				newData.isArchived = susieCat.isArchives();
+				// When i equals Count, t is null, and AddBefore would throw, so the end case is
+				// handled separately.
+				if (i == 0)
+					corrList.AddFirst(newData);
+				else if (i == corrList.Count)
+					corrList.AddLast(newData);
+				else
+					corrList.AddBefore(t, newData);
+			}));
 			// The list is non-empty here, so Last always exists.
 			minCorr = corrList.Last.Value.corr;
 		}

@@ -124,10 +124,18 @@ namespace findImage
                         //  4-1. if .SUE catalog, call CheckCatalog()
                         if (Path.GetExtension(fname).ToLower() == ".sue")
                         {
-                            if (CheckCatalog(fname))
+                            // a broken catalog is reported and skipped; the other catalogs are still read
+                            try
                             {
-                                return;
-                            };
+                                if (CheckCatalog(fname))
+                                {
+                                    return;
+                                };
+                            }
+                            catch (Exception)
+                            {
+                                mainWindow.Invoke(new MethodInvoker(() => mainWindow.DrawMessage("\"" + fname + "\"を読めませんでした。" + "\n")));
+                            }
                         }
                     }
                 }

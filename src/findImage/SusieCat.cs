@@ -92,6 +92,12 @@ namespace findImage
                     }
                     startPos = br.BaseStream.Position;
                     length = br.ReadInt32();
+                    // SkipBody can't get past a length of 0 or less, so the catalog ends as broken.
+                    if (length <= 0)
+                    {
+                        isSusieCatalog = false;
+                        return false;
+                    }
                     iconType = br.ReadByte();
                     if (iconType != ICON_INF)
                     {
@@ -158,7 +164,16 @@ namespace findImage
         {
             if (ReadHeader())
             {
-                ReadBody();
+                // A record cut short ends the catalog as broken, as ReadHeader does.
+                try
+                {
+                    ReadBody();
+                }
+                catch (Exception)
+                {
+                    isSusieCatalog = false;
+                    return false;
+                }
                 return true;
             }
             return false;

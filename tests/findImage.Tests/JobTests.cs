@@ -3,6 +3,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using Microsoft.Win32;
 using Xunit;
 using static findImage.Tests.Ui;
 
@@ -182,12 +183,13 @@ namespace findImage.Tests
 		[Fact]
 		public void OpenStartsTheViewerWithTheResultOrSaysWhatIsMissing()
 		{
-			string root = NewDir();
+			string dir = NewDir(), root = Path.Combine(dir, "my pictures");
 			Catalog(Path.Combine(root, "_THUMBNL.SUE"), Record("pic.bmp", Picture(48, 48)));
 			Catalog(Path.Combine(root, "deep", "set.sue"), Record("a2.bmp", Picture(48, 48, true)));
+			File.WriteAllText(Path.Combine(root, "deep", "set.zip"), "");
 			string result = Save(Picture(48, 48), Path.Combine(root, "pic.bmp"));
-			string viewer = Path.Combine(root, "viewer.sh"), output = Path.Combine(root, "opened.txt");
-			File.WriteAllText(viewer, "#!/bin/sh\necho \"$@\" > " + output + ".tmp\nmv " + output + ".tmp " + output + "\n");
+			string viewer = Path.Combine(dir, "viewer.sh"), output = Path.Combine(dir, "opened.txt");
+			File.WriteAllText(viewer, "#!/bin/sh\nprintf '[%s]' \"$@\" > " + output + ".tmp\nmv " + output + ".tmp " + output + "\n");
 			System.Diagnostics.Process.Start("chmod", "+x " + viewer).WaitForExit();
 			using (MainWindow window = Open())
 			{
@@ -205,7 +207,7 @@ namespace findImage.Tests
 					grid.CurrentCell = grid[2, row];
 					Click(Find<MyButton>(tab, "開く"));
 					Pump(() => File.Exists(output));
-					Assert.Equal(received[row] + "\n", File.ReadAllText(output));
+					Assert.Equal("[" + received[row] + "]", File.ReadAllText(output));
 					File.Delete(output);
 				}
 
@@ -216,6 +218,21 @@ namespace findImage.Tests
 				viewerPath.Text = "";
 				Click(Find<MyButton>(tab, "開く"));
 				Assert.DoesNotContain("画像ビューワに指定した\"\"", Message(window));
+
+				// Without a viewer, an archive's result goes to the program that the registry names for
+				// its extension, tried on each file beside the catalog (Mono keeps ClassesRoot in dir).
+				System.Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", dir);
+				string fileExts = @"Software\Microsoft\Windows\CurrentVersion\Explorer\FileExts\.bmp";
+				using (RegistryKey key = Registry.CurrentUser.CreateSubKey(fileExts))
+					key.SetValue("Application", "viewer.sh");
+				using (RegistryKey key = Registry.ClassesRoot.CreateSubKey(@"Applications\viewer.sh\shell\open\command"))
+					key.SetValue("", viewer + " \"%1\"");
+				grid.CurrentCell = grid[2, 1];
+				Click(Find<MyButton>(tab, "開く"));
+				Registry.CurrentUser.DeleteSubKeyTree(fileExts);
+				Pump(() => File.Exists(output));
+				Assert.Equal("[" + Path.Combine(root, "deep", "set.zip", "a2.bmp") + "]", File.ReadAllText(output));
+				grid.CurrentCell = grid[2, 0];
 
 				File.Delete(result);
 				Click(Find<MyButton>(tab, "開く"));

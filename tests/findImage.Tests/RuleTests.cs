@@ -122,7 +122,8 @@ namespace findImage.Tests
 				Record("skipped", one, 24, 2),
 				Record("写真.jpg", twoRows, 24, 1, 1234),
 				Record("eight", one, 8),
-				Record("sixteen.jpg", one, 16));
+				Record("sixteen.jpg", one, 16),
+				Record("cut short", twoRows, 16).Take(22).ToArray());
 			using (SusieCat cat = new SusieCat(path))
 			{
 				Assert.True(cat.NextThumb());
