@@ -1,5 +1,3 @@
-using System.Drawing.Imaging;
-
 namespace IxbeLio
 {
     public enum HorizontalLocation { LeftSame, RightSame, LeftOf, RightOf, CenterOf, LeftIn, RightIn };
