@@ -15,8 +15,7 @@ namespace IxbeLio
         {
             System.Reflection.Assembly asm = System.Reflection.Assembly.GetExecutingAssembly();
             System.IO.Stream s = asm.GetManifestResourceStream(bitmapName);
-            System.Drawing.Bitmap tempBitmap = new System.Drawing.Bitmap(s);
-            return tempBitmap;
+            return new System.Drawing.Bitmap(s);
         }
 
         /// <summary>
@@ -59,9 +58,9 @@ namespace IxbeLio
                             // The overlap is the smaller of what remains of the current source
                             // pixel and of the current output pixel.
                             int step = (dy < sy) ? dy : sy;
-                            b += ((int)*pr) * step;
-                            g += ((int)*pg) * step;
-                            r += ((int)*pb) * step;
+                            b += *pr * step;
+                            g += *pg * step;
+                            r += *pb * step;
                             dy -= step;
                             // The source pixel is used up, so move to the next one.
                             if (dy == 0)
@@ -158,9 +157,9 @@ namespace IxbeLio
                         {
                             int step = (dy < sy) ? dy : sy;
 
-                            b += ((int)*pr) * step;
-                            g += ((int)*pg) * step;
-                            r += ((int)*pb) * step;
+                            b += *pr * step;
+                            g += *pg * step;
+                            r += *pb * step;
                             dy -= step;
                             if (dy == 0)
                             {
@@ -282,11 +281,11 @@ namespace IxbeLio
         /// Only the destination's rows are locked, so the source array layout has to match the
         /// given stride. The pass writes through Scan0.
         /// </summary>
-        public static void resizeImage(byte[] srcPtr, int srcWidth, int srcHeight, int srcStride,
+        public static void resizeImage(byte[] srcByte, int srcWidth, int srcHeight, int srcStride,
             Bitmap dstBmp)
         {
             BitmapData dstBd = dstBmp.LockBits(new Rectangle(0, 0, dstBmp.Width, dstBmp.Height), ImageLockMode.WriteOnly, PixelFormat.Format24bppRgb);
-            resizeImage(srcPtr, srcWidth, srcHeight, srcStride, dstBd.Scan0, dstBd.Width, dstBd.Height, dstBd.Stride);
+            resizeImage(srcByte, srcWidth, srcHeight, srcStride, dstBd.Scan0, dstBd.Width, dstBd.Height, dstBd.Stride);
             dstBmp.UnlockBits(dstBd);
          }
 
@@ -295,11 +294,11 @@ namespace IxbeLio
         {
             // The source bitmap is locked as 24bpp, so the source passed to the core is always 3
             // bytes per pixel.
-            BitmapData dstBd = srcBmp.LockBits(new Rectangle(0, 0, srcBmp.Width, srcBmp.Height),
+            BitmapData srcBd = srcBmp.LockBits(new Rectangle(0, 0, srcBmp.Width, srcBmp.Height),
                 ImageLockMode.ReadOnly, PixelFormat.Format24bppRgb);
-            resizeImage(dstBd.Scan0, dstBd.Width, dstBd.Height, dstBd.Stride,
+            resizeImage(srcBd.Scan0, srcBd.Width, srcBd.Height, srcBd.Stride,
                 dstPtr, dstWidth, dstHeight, dstStride);
-            srcBmp.UnlockBits(dstBd);
+            srcBmp.UnlockBits(srcBd);
         }
 
         public static void resizeImage(IntPtr srcPtr, int srcWidth, int srcHeight, int srcStride,
@@ -345,12 +344,12 @@ namespace IxbeLio
 
         public static unsafe void flipud(Bitmap bmp)
         {
-            BitmapData OrigBrnBd = bmp.LockBits(new Rectangle(0, 0, bmp.Width, bmp.Height), ImageLockMode.ReadWrite, PixelFormat.Format24bppRgb);
-            byte* p = (byte*)OrigBrnBd.Scan0.ToPointer();
+            BitmapData bmpData = bmp.LockBits(new Rectangle(0, 0, bmp.Width, bmp.Height), ImageLockMode.ReadWrite, PixelFormat.Format24bppRgb);
+            byte* p = (byte*)bmpData.Scan0.ToPointer();
             // Passing Stride as the width swaps whole rows including padding, which keeps pixels
             // aligned.
-            flipud(p, OrigBrnBd.Stride, OrigBrnBd.Height);
-            bmp.UnlockBits(OrigBrnBd);
+            flipud(p, bmpData.Stride, bmpData.Height);
+            bmp.UnlockBits(bmpData);
         }
 
         /// <summary>
