@@ -232,16 +232,15 @@ namespace findImage
                     int b = *pp2++;
                     if (a > b) { d += a - b; } else { d += b - a; }
                 }
-                dif = 1.0 - (double)d / (255.0 * n);
+                dif = 1.0 - d / (255.0 * n);
             }
             return dif;
         }
 
         public static string corr2string(double corr)
         {
-            double i1 = Math.Ceiling(corr * 100) / 100.0;
-            string str = (Math.Ceiling(i1 * i1 * i1 * 100)).ToString() + "%";
-            return str;
+            double roundedCorr = Math.Ceiling(corr * 100) / 100.0;
+            return Math.Ceiling(roundedCorr * roundedCorr * roundedCorr * 100).ToString() + "%";
         }
 
         private bool isCancel()

@@ -127,9 +127,8 @@ namespace findImage
         {
             time = br.ReadUInt32();
             fnameLength = br.ReadByte();
-            byte[] a = new byte[fnameLength];
-            a = br.ReadBytes(fnameLength);
-            fname = System.Text.Encoding.GetEncoding("SHIFT_JIS").GetString(a);
+            byte[] fnameBytes = br.ReadBytes(fnameLength);
+            fname = System.Text.Encoding.GetEncoding("SHIFT_JIS").GetString(fnameBytes);
             int pix;
             image = new byte[width * 3 * height];
             switch (bitDepth)
