@@ -83,7 +83,7 @@ namespace findImage
 		/// </summary>
 		public MyTabPage(MainWindow mainWindow)
 		{
-			Text = string.Format("検索画像");
+			Text = "検索画像";
 			this.mainWindow = mainWindow;
 			searchData = new SearchData(mainWindow, this);
 			corrList = new LinkedList<CorrData>();
@@ -154,7 +154,7 @@ namespace findImage
 			buttonCloseSearch.tabPage = this;
 			buttonCloseSearch.Text = "x";
 			buttonCloseSearch.TextAlign = ContentAlignment.MiddleCenter;
-			buttonCloseSearch.Font = new Font("MS UI Gothic", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(128)));
+			buttonCloseSearch.Font = new Font("MS UI Gothic", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, 128);
 			buttonCloseSearch.Size = new Size(20, 18);
 			buttonCloseSearch.mf.SetLocation(this, IxbeLio.HorizontalLocation.RightIn, IxbeLio.VerticalLocation.TopIn);
 			buttonCloseSearch.Click += new System.EventHandler(this.buttonCloseSearch_Click);

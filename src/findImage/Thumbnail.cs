@@ -81,7 +81,7 @@ namespace findImage
             pictureBox.SizeMode = PictureBoxSizeMode.CenterImage;
             pictureBox.Image = bmp;
             
-            pictureBox.Location = new Point(2, 3);
+            pictureBox.Location = new Point(2, ICON_MARGIN);
             // Clicks on child controls do not reach the panel, so the picture, the label and the
             // panel each subscribe.
             pictureBox.Click += this.Thumbnail_Click;
