@@ -228,7 +228,7 @@ namespace findImage
 			if (mainWindow.IsBusy()) return;
 			// 「クリップボード内の画像を貼り付け」ボタンを押すと起動する
 			IDataObject data = Clipboard.GetDataObject();
-			if (data.GetDataPresent(System.Windows.Forms.DataFormats.Bitmap))
+			if (data != null && data.GetDataPresent(System.Windows.Forms.DataFormats.Bitmap))
 			{
 				// Only Bitmap clipboard data is taken. A copied file path or other format is
 				// ignored.

@@ -61,6 +61,10 @@ namespace findImage.Tests
 			using (MainWindow window = Open())
 			{
 				MyTabPage tab = Tabs(window)[0];
+				// With nothing on the clipboard the button does nothing.
+				Clipboard.Clear();
+				Click(Find<MyButton>(tab, "クリップボード内の画像を貼り付け"));
+				Assert.False(tab.searchData.available);
 				Clipboard.SetImage(Picture(64, 32));
 				Click(Find<MyButton>(tab, "クリップボード内の画像を貼り付け"));
 				// Mono's X11 clipboard hands back no bitmap; there the tab must stay as it was.
